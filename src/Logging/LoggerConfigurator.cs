@@ -242,7 +242,7 @@ namespace syntax.Logging {
                     // and Verbose whatever the switch says. The batch size defaults to 25 events
                     // and the period to 10 seconds, and non-numeric values for either throw.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly((string)$"LogProperties.LogType = '{sqlColumnProviderkName}' and LogProperties.LogTargetId = 2 and @Level <> 'Debug' and @Level <> 'Verbose'")
+                        .Filter.ByIncludingOnly((string)$"LogProperties.LogType = '{sqlColumnProviderkName}' and LogProperties.LogTargetId = 2 and @l <> 'Debug' and @l <> 'Verbose'")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["EventLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,
@@ -502,9 +502,9 @@ namespace syntax.Logging {
                     break;
                 case LoggingSinkSqlColumnProvider.DataAcquisition:
                     // The data-acquisition layout has an empty Store, so no standard columns are
-                    // written and each row holds only these additional columns. Without a
-                    // PropertyName, each column is filled from the event property with the same
-                    // name as the column.
+                    // written and each row holds only these additional columns. Each column is
+                    // filled from the event property with the same name as the column, its first
+                    // letter raised (see the end of this method).
                     columnOptions = new ColumnOptions {
                         DisableTriggers = true,
                         ClusteredColumnstoreIndex = false,
@@ -545,7 +545,7 @@ namespace syntax.Logging {
                 case LoggingSinkSqlColumnProvider.DataAcquisitionDetail:
                     // The detail layout has a bigint id primary key plus the additional columns.
                     // As in the data-acquisition layout, each column is filled from the property
-                    // with its own name.
+                    // with its own name, its first letter raised.
                     columnOptions = new ColumnOptions {
                         DisableTriggers = true,
                         ClusteredColumnstoreIndex = false,
@@ -572,6 +572,14 @@ namespace syntax.Logging {
                         Store = new Collection<StandardColumn>()
                     };
                     break;
+            }
+            // Each additional column is filled from the event property that PropertyName names,
+            // which is the column name when none is given. The data-acquisition columns are named
+            // like the properties that ToPropertyEnricherArray writes, but with a lower-case first
+            // letter (operationID for OperationID), and the sink matches names case-sensitively, so
+            // the first letter is raised; the event-log names already start with a capital.
+            foreach (var column in columnOptions?.AdditionalColumns ?? Enumerable.Empty<SqlColumn>()) {
+                column.PropertyName = char.ToUpperInvariant(column.PropertyName[0]) + column.PropertyName.Substring(1);
             }
             // The same ColumnOptions object is never shared between sinks, because a new one is
             // built on every call.

@@ -83,7 +83,8 @@ namespace syntax.Logging
             // The string names are the property keys the sink sees. Renaming a C# property does
             // not change them, and changing a string breaks anything that matches on that key.
             // Values are copied at call time, so later edits to the object do not affect the
-            // returned array.
+            // returned array. The values of the tinyint and int columns are cast to byte and int,
+            // since the SQL sink writes NULL for a value whose type differs from its column's.
             return new PropertyEnricher[] 
             { 
                     new PropertyEnricher("LogType", props.LogType),
@@ -91,10 +92,10 @@ namespace syntax.Logging
 
                     new PropertyEnricher("OperationID", props.OperationID),
 
-                    new PropertyEnricher("RenderProcessType", props.RenderProcessType),
-                    new PropertyEnricher("RenderProcessSource", props.RenderProcessSource),
+                    new PropertyEnricher("RenderProcessType", (byte?)props.RenderProcessType),
+                    new PropertyEnricher("RenderProcessSource", (byte?)props.RenderProcessSource),
                     new PropertyEnricher("RenderProcessInitiatorName", props.RenderProcessInitiatorName),
-                    new PropertyEnricher("RenderProcessInitiatorID", props.RenderProcessInitiatorID),
+                    new PropertyEnricher("RenderProcessInitiatorID", (int?)props.RenderProcessInitiatorID),
                     new PropertyEnricher("RenderProcessID", props.RenderProcessID),
 
                     new PropertyEnricher("CustomerID", props.CustomerID),
@@ -105,7 +106,7 @@ namespace syntax.Logging
                     new PropertyEnricher("ParentChannelID", props.ParentChannelID),
                     new PropertyEnricher("ChannelID", props.ChannelID),
                     new PropertyEnricher("ClipID", props.ClipID),
-                    new PropertyEnricher("Context", props.Context),
+                    new PropertyEnricher("Context", (byte?)props.Context),
 
                     new PropertyEnricher("TotalDuration", props.TotalDuration),
                     new PropertyEnricher("FetchRetries", props.FetchRetries),
