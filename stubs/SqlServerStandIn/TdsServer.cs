@@ -15,9 +15,10 @@ using System.Text.RegularExpressions;
 namespace SqlServerStandIn
 {
     /// <summary>
-    /// One column of a table layout: its SQL type, its length (-1 for MAX) and whether it takes NULL.
+    /// One column of a table layout: its SQL type and its length (-1 for MAX). Every column is
+    /// announced as nullable, so its NOT NULL is not kept.
     /// </summary>
-    public record Column(string Name, string Type, int Length, bool Nullable);
+    public record Column(string Name, string Type, int Length);
 
     public sealed class TdsServer : IDisposable
     {
@@ -58,10 +59,9 @@ namespace SqlServerStandIn
             var result = new Dictionary<string, List<Column>>();
             foreach (Match table in Regex.Matches(script, @"CREATE TABLE \[\w+\]\.\[(\w+)\]\s*\((.*?)\);", RegexOptions.Singleline | RegexOptions.IgnoreCase))
             {
-                result[table.Groups[1].Value] = Regex.Matches(table.Groups[2].Value, @"^\s*\[(\w+)\]\s+(\w+)(?:\((\w+)\))?(.*)$", RegexOptions.Multiline)
+                result[table.Groups[1].Value] = Regex.Matches(table.Groups[2].Value, @"^\s*\[(\w+)\]\s+(\w+)(?:\((\w+)\))?", RegexOptions.Multiline)
                     .Select(column => new Column(column.Groups[1].Value, column.Groups[2].Value.ToUpperInvariant(),
-                        column.Groups[3].Value.ToUpperInvariant() switch { "" => 0, "MAX" => -1, var length => int.Parse(length) },
-                        !column.Groups[4].Value.Contains("NOT NULL", StringComparison.OrdinalIgnoreCase)))
+                        column.Groups[3].Value.ToUpperInvariant() switch { "" => 0, "MAX" => -1, var length => int.Parse(length) }))
                     .ToList();
             }
             return result;
@@ -233,14 +233,14 @@ namespace SqlServerStandIn
             return Tokens(w =>
             {
                 // SELECT @@TRANCOUNT
-                WriteColumns(w, new[] { new Column("", "INT", 0, true) });
+                WriteColumns(w, new[] { new Column("", "INT", 0) });
                 WriteDone(w, DoneMore | DoneCount, 0);
                 // SET FMTONLY ON; SELECT <columns> FROM the table
                 WriteColumns(w, columns);
                 WriteDone(w, DoneMore | DoneCount, 0);
                 // sp_tablecollations_100: colid, name, tds_collation, collation_name; a row a column
-                WriteColumns(w, new[] { new Column("colid", "INT", 0, true), new Column("name", "NVARCHAR", 128, true),
-                    new Column("tds_collation", "NVARCHAR", 128, true), new Column("collation_name", "NVARCHAR", 128, true) });
+                WriteColumns(w, new[] { new Column("colid", "INT", 0), new Column("name", "NVARCHAR", 128),
+                    new Column("tds_collation", "NVARCHAR", 128), new Column("collation_name", "NVARCHAR", 128) });
                 for (var i = 0; i < columns.Count; i++)
                 {
                     w.Write(RowToken);
@@ -253,7 +253,7 @@ namespace SqlServerStandIn
                 }
                 WriteDone(w, DoneMore | DoneCount, (ulong)columns.Count);
                 // The column aliases: two names a column, none here
-                WriteColumns(w, new[] { new Column("name", "NVARCHAR", 128, true), new Column("alias", "NVARCHAR", 128, true) });
+                WriteColumns(w, new[] { new Column("name", "NVARCHAR", 128), new Column("alias", "NVARCHAR", 128) });
                 WriteDone(w, DoneCount, 0);
             });
         }
