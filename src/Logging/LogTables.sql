@@ -57,8 +57,8 @@ CREATE TABLE [dbo].[dataAcquisitionDetail] (
     [responseContent] NVARCHAR(MAX) NULL,
     [responseContentXml] NVARCHAR(MAX) NULL,
     [responseContentLength] BIGINT NULL,
-    [exceptionType] VARCHAR(20) NULL,
-    [exceptionMessage] VARCHAR(20) NULL,
+    [exceptionType] VARCHAR(MAX) NULL,
+    [exceptionMessage] VARCHAR(MAX) NULL,
     [exceptionStatusCode] INT NULL,
     [operationDetailStart] DATETIME NULL,
     [operationDetailEnd] DATETIME NULL

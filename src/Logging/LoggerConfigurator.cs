@@ -98,7 +98,7 @@ namespace syntax.Logging {
                     .Enrich.WithProperty("AppName", sourceId)
                     .Enrich.WithMachineName()
                     .Enrich.FromLogContext()
-                    .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["Any"]["Default"]);
+                    .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches.GetValueOrDefault("Any")?.GetValueOrDefault("Default") ?? new LoggingLevelSwitch());
 
             // We add all additional dynamic log level switches where minimum log level can be changed during runtime here prior to configuring each appenders
             if (LoggingLevelSwitchContainer.LoggingLevelSwitches.ContainsKey("Any"))
@@ -563,8 +563,8 @@ namespace syntax.Logging {
                         new SqlColumn {ColumnName = "responseContent", DataType = SqlDbType.NVarChar, DataLength = -1, AllowNull = true},
                         new SqlColumn {ColumnName = "responseContentXml", DataType = SqlDbType.NVarChar, DataLength = -1, AllowNull = true},
                         new SqlColumn {ColumnName = "responseContentLength", DataType = SqlDbType.BigInt, AllowNull = true},
-                        new SqlColumn {ColumnName = "exceptionType", DataType = SqlDbType.VarChar, DataLength = 20, AllowNull = true},
-                        new SqlColumn {ColumnName = "exceptionMessage", DataType = SqlDbType.VarChar, DataLength = 20, AllowNull = true},
+                        new SqlColumn {ColumnName = "exceptionType", DataType = SqlDbType.VarChar, DataLength = -1, AllowNull = true},
+                        new SqlColumn {ColumnName = "exceptionMessage", DataType = SqlDbType.VarChar, DataLength = -1, AllowNull = true},
                         new SqlColumn {ColumnName = "exceptionStatusCode", DataType = SqlDbType.Int, AllowNull = true},
                         new SqlColumn {ColumnName = "operationDetailStart", DataType = SqlDbType.DateTime, AllowNull = true},
                         new SqlColumn {ColumnName = "operationDetailEnd", DataType = SqlDbType.DateTime, AllowNull = true}

@@ -4,6 +4,7 @@
  * call Generate to get the string.
  */
 using syntax.LogFx;
+using System.Security;
 using System.Text.RegularExpressions;
 
 namespace syntax.Logging
@@ -36,20 +37,20 @@ namespace syntax.Logging
         {
             // The verbatim template spans several lines with tab indentation. In Multiline mode,
             // ^\s+ removes leading whitespace at the start of every line, leaving each element on
-            // its own unindented line, such as "<actionID>12</actionID>". Property values are
-            // inserted as-is, so leading whitespace on any line inside Text or DetailXml is
-            // stripped as well.
+            // its own unindented line, such as "<actionID>12</actionID>". Logfile, Text, ClassName
+            // and FunctionName are XML-escaped and DetailXml is inserted as-is; leading whitespace
+            // on any line inside Text or DetailXml is stripped as well.
             return Regex.Replace(
                 $@"<message>
 						<actionID>{(int)props.Action}</actionID>
 						<messageID>{(int)props.Status}</messageID>
-						<logfile>{props.Logfile}</logfile>
-						<text>{props.Text}</text>
+						<logfile>{SecurityElement.Escape(props.Logfile)}</logfile>
+						<text>{SecurityElement.Escape(props.Text)}</text>
 						<userID>{props.UserID}</userID>
 						<itemID>{props.ItemID}</itemID>
 						<categoryID>{props.CategoryId}</categoryID>
-						<class>{props.ClassName}</class>
-						<function>{props.FunctionName}</function>
+						<class>{SecurityElement.Escape(props.ClassName)}</class>
+						<function>{SecurityElement.Escape(props.FunctionName)}</function>
 						<detailXml>{props.DetailXml}</detailXml>
 					</message>"
                 , @"^\s+", "", RegexOptions.Multiline);

@@ -34,6 +34,24 @@ namespace syntax.Logging.Tests
             Assert.Contains("everywhere", console);
         }
 
+        [Theory]
+        [InlineData("Logging:Logger:DebugLogger:LogLevel:Default")]
+        [InlineData("Logging:Logger:Any:LogLevel:Noisy")]
+        public void WithoutAnyDefault_RootLevelIsInformation(string otherLevelKey)
+        {
+            var output = TestLogger.Console(() =>
+            {
+                var log = TestLogger.Init(TestLogger.Configuration(
+                    (otherLevelKey, "Warning"),
+                    ("Logging:Logger:ConsoleLogger:LogLevel:Default", "Debug")));
+                log.Debug("below root");
+                log.Information("at root");
+            });
+
+            Assert.DoesNotContain("below root", output);
+            Assert.Contains("at root", output);
+        }
+
         [Fact]
         public void AnyEntry_OverridesLevelForItsSourceContext()
         {

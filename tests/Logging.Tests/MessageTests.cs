@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Xml.Linq;
 using syntax.LogFx;
 
 namespace syntax.Logging.Tests
@@ -41,6 +42,24 @@ namespace syntax.Logging.Tests
                 + "<text>Clip missing</text>\n<userID>7</userID>\n<itemID>42</itemID>\n<categoryID>3</categoryID>\n"
                 + "<class>Exporter</class>\n<function>Run</function>\n<detailXml><clip id=\"42\"/></detailXml>\n</message>",
                 message.Generate().Replace("\r\n", "\n"));
+        }
+
+        [Fact]
+        public void XmlLogMessage_EscapesTextValues()
+        {
+            var message = new XmlLogMessage
+            {
+                Logfile = "a&b.log",
+                Text = "Size < 5 & > 2",
+                ClassName = "List<int>",
+                FunctionName = "Add<T>"
+            };
+
+            var element = XElement.Parse(message.Generate());
+            Assert.Equal("a&b.log", element.Element("logfile").Value);
+            Assert.Equal("Size < 5 & > 2", element.Element("text").Value);
+            Assert.Equal("List<int>", element.Element("class").Value);
+            Assert.Equal("Add<T>", element.Element("function").Value);
         }
     }
 }

@@ -187,8 +187,8 @@ namespace syntax.Logging.Tests
                 ResponseContent = "busy",
                 ResponseContentXml = null,
                 ResponseContentLength = 4,
-                ExceptionType = "WebException",
-                ExceptionMessage = "Service unavailable",
+                ExceptionType = "System.Net.WebException",
+                ExceptionMessage = "The remote server returned an error: (503) Server Unavailable.",
                 ExceptionStatusCode = 7,
                 OperationDetailStart = new DateTime(2026, 12, 18, 11, 0, 0),
                 OperationDetailEnd = new DateTime(2026, 12, 18, 11, 0, 1)
@@ -201,8 +201,8 @@ namespace syntax.Logging.Tests
             AssertRow(Assert.Single(written),
                 ("parentID", parent), ("retryNr", 2), ("localIP", "127.0.0.1"), ("requestDuration", 30),
                 ("responseDuration", 40), ("responseStatusCode", 503), ("responseContent", "busy"),
-                ("responseContentXml", null), ("responseContentLength", 4), ("exceptionType", "WebException"),
-                ("exceptionMessage", "Service unavailable"), ("exceptionStatusCode", 7),
+                ("responseContentXml", null), ("responseContentLength", 4), ("exceptionType", "System.Net.WebException"),
+                ("exceptionMessage", "The remote server returned an error: (503) Server Unavailable."), ("exceptionStatusCode", 7),
                 ("operationDetailStart", "2026-12-18T11:00:00.000"), ("operationDetailEnd", "2026-12-18T11:00:01.000"));
         }
 

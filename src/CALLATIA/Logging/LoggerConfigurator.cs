@@ -97,7 +97,7 @@ namespace CALLATIA.Logging
 						});
 			}
 
-			// The root minimum comes from Any:Default. An event below that level is dropped before
+			// The root minimum comes from Any:Default, else Information. An event below that level is dropped before
 			// any sub-logger sees it, so a sub-logger's own switch can only raise its threshold,
 			// never lower it. The AppName, MachineName and log-context properties are attached
 			// here, and the console template reads AppName and MachineName.
@@ -105,7 +105,7 @@ namespace CALLATIA.Logging
 				.Enrich.WithProperty("AppName", sourceId)
 				.Enrich.WithMachineName()
 				.Enrich.FromLogContext()
-				.MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["Any"]["Default"]);
+				.MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches.GetValueOrDefault("Any")?.GetValueOrDefault("Default") ?? new LoggingLevelSwitch());
 			if (LoggingLevelSwitchContainer.LoggingLevelSwitches.ContainsKey("Any"))
 			{
 				// Every Any entry other than Default becomes a source-context override. For
@@ -542,8 +542,8 @@ namespace CALLATIA.Logging
 							new SqlColumn(){ColumnName = "responseContent",DataType = SqlDbType.NVarChar,DataLength = -1,AllowNull = true},
 							new SqlColumn(){ColumnName = "responseContentXml",DataType = SqlDbType.NVarChar,DataLength = -1,AllowNull = true},
 							new SqlColumn(){ColumnName = "responseContentLength",DataType = SqlDbType.BigInt,AllowNull = true},
-							new SqlColumn(){ColumnName = "exceptionType",DataType = SqlDbType.VarChar,DataLength = 20,AllowNull = true},
-							new SqlColumn(){ColumnName = "exceptionMessage",DataType = SqlDbType.VarChar,DataLength = 20,AllowNull = true},
+							new SqlColumn(){ColumnName = "exceptionType",DataType = SqlDbType.VarChar,DataLength = -1,AllowNull = true},
+							new SqlColumn(){ColumnName = "exceptionMessage",DataType = SqlDbType.VarChar,DataLength = -1,AllowNull = true},
 							new SqlColumn(){ColumnName = "exceptionStatusCode",DataType = SqlDbType.Int,AllowNull = true},
 							new SqlColumn(){ColumnName = "operationDetailStart",DataType = SqlDbType.DateTime,AllowNull = true},
 							new SqlColumn(){ColumnName = "operationDetailEnd",DataType = SqlDbType.DateTime,AllowNull = true}
