@@ -232,7 +232,7 @@ namespace syntax.Logging {
                     // Converts the parsed value back to its exact member name. For example,
                     // "eventlog" in configuration becomes "EventLog", so the filter below compares
                     // against the canonical name.
-                    var sqlColumnProviderkName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
+                    var sqlColumnProviderName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
 
                     // autoCreateSqlTable is false below, so this table must already exist with the
                     // columns that GenerateColumnOptions describes.
@@ -242,7 +242,7 @@ namespace syntax.Logging {
                     // and Verbose whatever the switch says. The batch size defaults to 25 events
                     // and the period to 10 seconds, and non-numeric values for either throw.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly((string)$"LogProperties.LogType = '{sqlColumnProviderkName}' and LogProperties.LogTargetId = 2 and @l <> 'Debug' and @l <> 'Verbose'")
+                        .Filter.ByIncludingOnly((string)$"LogProperties.LogType = '{sqlColumnProviderName}' and LogProperties.LogTargetId = 2 and @l <> 'Debug' and @l <> 'Verbose'")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["EventLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,
@@ -272,14 +272,14 @@ namespace syntax.Logging {
                     // Defaults to "dataAcquisition". The parse and name round-trip work as they do
                     // for the event log.
                     var sqlColumnProvider = (LoggingSinkSqlColumnProvider)Enum.Parse(typeof(LoggingSinkSqlColumnProvider), currentSubsection.GetValue<string>("SinkOptions:SqlColumnProvider", "dataAcquisition"), true);
-                    var sqlColumnProviderkName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
+                    var sqlColumnProviderName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
 
                     var tableName = currentSubsection.GetValue<string>("SinkOptions:SqlTableName", "dataAcquisition");
                     // Unlike the event-log filter, this one reads LogType and LogTargetId as
                     // top-level event properties, not inside LogProperties. It has no level
                     // exclusion, so only the switch limits the levels.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly((string)$"LogType = '{sqlColumnProviderkName}' and LogTargetId = 2")
+                        .Filter.ByIncludingOnly((string)$"LogType = '{sqlColumnProviderName}' and LogTargetId = 2")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,
@@ -309,13 +309,13 @@ namespace syntax.Logging {
                     // Defaults to "dataAcquisitionDetail". The result selects the detail column
                     // layout below.
                     var sqlColumnProvider = (LoggingSinkSqlColumnProvider)Enum.Parse(typeof(LoggingSinkSqlColumnProvider), currentSubsection.GetValue<string>("SinkOptions:SqlColumnProvider", "dataAcquisitionDetail"), true);
-                    var sqlColumnProviderkName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
+                    var sqlColumnProviderName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
 
                     var tableName = currentSubsection.GetValue<string>("SinkOptions:SqlTableName", "dataAcquisitionDetail");
                     // Filters on top-level LogType and LogTargetId, the same as the
                     // data-acquisition sink.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly((string)$"LogType = '{sqlColumnProviderkName}' and LogTargetId = 2")
+                        .Filter.ByIncludingOnly((string)$"LogType = '{sqlColumnProviderName}' and LogTargetId = 2")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionDetailLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,

@@ -223,7 +223,7 @@ namespace CALLATIA.Logging
 												ignoreCase: true);
 					// Enum.GetName returns the member's declared casing. So a configured
 					// "EVENTLOG" still produces the filter text 'EventLog'.
-					var sqlColumnProviderkName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
+					var sqlColumnProviderName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
 					var tableName = currentSubsection.GetValue<string>("SinkOptions:SqlTableName",
 						"eventLog");
 
@@ -235,7 +235,7 @@ namespace CALLATIA.Logging
 					// non-numeric batch or period settings make Convert.ToInt32 throw
 					// FormatException.
 					minimumLogConfiguration.WriteTo.Logger(logger => logger
-						.Filter.ByIncludingOnly($"LogProperties.LogType = '{sqlColumnProviderkName}' and LogProperties.LogTargetId = {2} and @Level <> 'Debug' and @Level <> 'Verbose'")
+						.Filter.ByIncludingOnly($"LogProperties.LogType = '{sqlColumnProviderName}' and LogProperties.LogTargetId = {2} and @Level <> 'Debug' and @Level <> 'Verbose'")
 						.MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["EventLogger"]["Default"])
 						.WriteTo.MSSqlServer(sqlConnectionString, tableName, formatProvider: new CultureInfo(currentSubsection.GetValue<string>("SinkOptions:FormatProvider", "de-DE")), autoCreateSqlTable: false,
 									restrictedToMinimumLevel: LogEventLevel.Verbose,
@@ -257,7 +257,7 @@ namespace CALLATIA.Logging
 												currentSubsection.GetValue<string>("SinkOptions:SqlColumnProvider", "dataAcquisition"),
 												ignoreCase: true);
 					// Canonical enum name used in the filter below, for example DataAcquisition.
-					var sqlColumnProviderkName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
+					var sqlColumnProviderName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
 					var tableName = currentSubsection.GetValue<string>("SinkOptions:SqlTableName",
 						"dataAcquisition");
 
@@ -265,7 +265,7 @@ namespace CALLATIA.Logging
 					// level exclusions. Debug events therefore reach the table whenever the root
 					// and the DataAcquisitionLogger switch allow them.
 					minimumLogConfiguration.WriteTo.Logger(logger => logger
-						.Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderkName}' and LogTargetId = {2}")
+						.Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = {2}")
 						.MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionLogger"]["Default"])
 						.WriteTo.MSSqlServer(sqlConnectionString, tableName, formatProvider: new CultureInfo(currentSubsection.GetValue<string>("SinkOptions:FormatProvider", "de-DE")), autoCreateSqlTable: false,
 									restrictedToMinimumLevel: LogEventLevel.Verbose,
@@ -287,14 +287,14 @@ namespace CALLATIA.Logging
 											Enum.Parse(typeof(LoggingSinkSqlColumnProvider),
 												currentSubsection.GetValue<string>("SinkOptions:SqlColumnProvider", "dataAcquisitionDetail"),
 												ignoreCase: true);
-					var sqlColumnProviderkName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
+					var sqlColumnProviderName = Enum.GetName(typeof(LoggingSinkSqlColumnProvider), sqlColumnProvider);
 					var tableName = currentSubsection.GetValue<string>("SinkOptions:SqlTableName",
 						"dataAcquisitionDetail");
 
 					// Mirrors the data-acquisition sink, but is bound to the
 					// DataAcquisitionDetailLogger switch and the detail column layout.
 					minimumLogConfiguration.WriteTo.Logger(logger => logger
-						.Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderkName}' and LogTargetId = {2}")
+						.Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = {2}")
 						.MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionDetailLogger"]["Default"])
 						.WriteTo.MSSqlServer(sqlConnectionString, tableName, formatProvider: new CultureInfo(currentSubsection.GetValue<string>("SinkOptions:FormatProvider", "de-DE")), autoCreateSqlTable: false,
 									restrictedToMinimumLevel: LogEventLevel.Verbose,
