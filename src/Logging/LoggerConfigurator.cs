@@ -242,7 +242,7 @@ namespace syntax.Logging {
                     // and Verbose whatever the switch says. The batch size defaults to 25 events
                     // and the period to 10 seconds, and non-numeric values for either throw.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly((string)$"LogProperties.LogType = '{sqlColumnProviderName}' and LogProperties.LogTargetId = 2 and @l <> 'Debug' and @l <> 'Verbose'")
+                        .Filter.ByIncludingOnly($"LogProperties.LogType = '{sqlColumnProviderName}' and LogProperties.LogTargetId = 2 and @l <> 'Debug' and @l <> 'Verbose'")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["EventLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,
@@ -279,7 +279,7 @@ namespace syntax.Logging {
                     // top-level event properties, not inside LogProperties. It has no level
                     // exclusion, so only the switch limits the levels.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly((string)$"LogType = '{sqlColumnProviderName}' and LogTargetId = 2")
+                        .Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = 2")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,
@@ -315,7 +315,7 @@ namespace syntax.Logging {
                     // Filters on top-level LogType and LogTargetId, the same as the
                     // data-acquisition sink.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly((string)$"LogType = '{sqlColumnProviderName}' and LogTargetId = 2")
+                        .Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = 2")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionDetailLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,
