@@ -9,6 +9,7 @@
  * container.
  */
 using ConfigurationBridge.Configuration.Intermediaries;
+using syntax.DbFx.Logging;
 using syntax.StringFx;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
@@ -238,11 +239,12 @@ namespace syntax.Logging {
                     // columns that GenerateColumnOptions describes.
                     var tableName = currentSubsection.GetValue<string>("SinkOptions:SqlTableName", "eventLog");
                     // The Serilog.Expressions filter accepts only events whose LogProperties
-                    // property carries the matching LogType and a LogTargetId of 2. It drops Debug
-                    // and Verbose whatever the switch says. The batch size defaults to 25 events
-                    // and the period to 10 seconds, and non-numeric values for either throw.
+                    // property carries the matching LogType and the LogTargetId of LogTarget.SQL.
+                    // It drops Debug and Verbose whatever the switch says. The batch size defaults
+                    // to 25 events and the period to 10 seconds, and non-numeric values for either
+                    // throw.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly($"LogProperties.LogType = '{sqlColumnProviderName}' and LogProperties.LogTargetId = 2 and @l <> 'Debug' and @l <> 'Verbose'")
+                        .Filter.ByIncludingOnly($"LogProperties.LogType = '{sqlColumnProviderName}' and LogProperties.LogTargetId = {(int)LogTarget.SQL} and @l <> 'Debug' and @l <> 'Verbose'")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["EventLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,
@@ -279,7 +281,7 @@ namespace syntax.Logging {
                     // top-level event properties, not inside LogProperties. It has no level
                     // exclusion, so only the switch limits the levels.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = 2")
+                        .Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = {(int)LogTarget.SQL}")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,
@@ -315,7 +317,7 @@ namespace syntax.Logging {
                     // Filters on top-level LogType and LogTargetId, the same as the
                     // data-acquisition sink.
                     loggerConfig.WriteTo.Logger(logger => logger
-                        .Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = 2")
+                        .Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = {(int)LogTarget.SQL}")
                         .MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionDetailLogger"]["Default"])
                         .WriteTo.MSSqlServer(
                             sqlConnectionString,

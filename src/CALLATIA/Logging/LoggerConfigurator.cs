@@ -14,6 +14,7 @@ using System.Diagnostics;
 using System.Globalization;
 using Serilog.Sinks.SystemConsole.Themes;
 using syntax;
+using syntax.DbFx.Logging;
 using System.Linq;
 using ConfigurationBridge.Configuration.Intermediaries;
 using Microsoft.Extensions.Configuration;
@@ -228,14 +229,14 @@ namespace CALLATIA.Logging
 						"eventLog");
 
 					// Only events whose LogProperties.LogType equals the provider name and whose
-					// LogProperties.LogTargetId is the literal 2 reach this table. Debug and
+					// LogProperties.LogTargetId is LogTarget.SQL reach this table. Debug and
 					// Verbose are excluded whatever the switch says. autoCreateSqlTable is false,
 					// so the table must already exist with the columns from GenerateColumnOptions.
 					// By default rows are sent in batches of at most 25 every 10 seconds, and
 					// non-numeric batch or period settings make Convert.ToInt32 throw
 					// FormatException.
 					minimumLogConfiguration.WriteTo.Logger(logger => logger
-						.Filter.ByIncludingOnly($"LogProperties.LogType = '{sqlColumnProviderName}' and LogProperties.LogTargetId = {2} and @Level <> 'Debug' and @Level <> 'Verbose'")
+						.Filter.ByIncludingOnly($"LogProperties.LogType = '{sqlColumnProviderName}' and LogProperties.LogTargetId = {(int)LogTarget.SQL} and @Level <> 'Debug' and @Level <> 'Verbose'")
 						.MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["EventLogger"]["Default"])
 						.WriteTo.MSSqlServer(sqlConnectionString, tableName, formatProvider: new CultureInfo(currentSubsection.GetValue<string>("SinkOptions:FormatProvider", "de-DE")), autoCreateSqlTable: false,
 									restrictedToMinimumLevel: LogEventLevel.Verbose,
@@ -265,7 +266,7 @@ namespace CALLATIA.Logging
 					// level exclusions. Debug events therefore reach the table whenever the root
 					// and the DataAcquisitionLogger switch allow them.
 					minimumLogConfiguration.WriteTo.Logger(logger => logger
-						.Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = {2}")
+						.Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = {(int)LogTarget.SQL}")
 						.MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionLogger"]["Default"])
 						.WriteTo.MSSqlServer(sqlConnectionString, tableName, formatProvider: new CultureInfo(currentSubsection.GetValue<string>("SinkOptions:FormatProvider", "de-DE")), autoCreateSqlTable: false,
 									restrictedToMinimumLevel: LogEventLevel.Verbose,
@@ -294,7 +295,7 @@ namespace CALLATIA.Logging
 					// Mirrors the data-acquisition sink, but is bound to the
 					// DataAcquisitionDetailLogger switch and the detail column layout.
 					minimumLogConfiguration.WriteTo.Logger(logger => logger
-						.Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = {2}")
+						.Filter.ByIncludingOnly($"LogType = '{sqlColumnProviderName}' and LogTargetId = {(int)LogTarget.SQL}")
 						.MinimumLevel.ControlledBy(LoggingLevelSwitchContainer.LoggingLevelSwitches["DataAcquisitionDetailLogger"]["Default"])
 						.WriteTo.MSSqlServer(sqlConnectionString, tableName, formatProvider: new CultureInfo(currentSubsection.GetValue<string>("SinkOptions:FormatProvider", "de-DE")), autoCreateSqlTable: false,
 									restrictedToMinimumLevel: LogEventLevel.Verbose,
