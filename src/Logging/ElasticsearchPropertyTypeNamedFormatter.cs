@@ -32,7 +32,7 @@ internal class ElasticsearchPropertyTypeNamedFormatter : ElasticsearchJsonFormat
     {
         // Shared by ref across every WriteJsonProperty call so the delimiter state carries from
         // one property to the next.
-        string delta = "";
+        string precedingDelimiter = "";
         foreach (KeyValuePair<String, LogEventPropertyValue> pair in properties)
         {
             char type; //type name shortform to prepend to key
@@ -46,13 +46,13 @@ internal class ElasticsearchPropertyTypeNamedFormatter : ElasticsearchJsonFormat
                     type = 'D';
                     value = scalarValue.Value;
                     break;
-                case ScalarValue { Value: long or int or short or byte or ulong or uint or ushort or sbyte }:
+                case ScalarValue { Value: long or int or short or byte or ulong or uint or ushort or sbyte } scalarValue:
                     type = 'I';
-                    value = ((ScalarValue)pair.Value).Value;
+                    value = scalarValue.Value;
                     break;
-                case ScalarValue { Value: float or double or decimal }:
+                case ScalarValue { Value: float or double or decimal } scalarValue:
                     type = 'F';
-                    value = ((ScalarValue)pair.Value).Value;
+                    value = scalarValue.Value;
                     break;
                 // A null scalar matches here and yields a null value under an 'S' key.
                 case ScalarValue {Value: var val}:
@@ -70,7 +70,7 @@ internal class ElasticsearchPropertyTypeNamedFormatter : ElasticsearchJsonFormat
             // For example, an int property "Count" with value 5 is written as key "ICount"; a
             // string "User" becomes "SUser".
             var key = "" + type + pair.Key;
-            WriteJsonProperty(key, value, ref delta, output);
+            WriteJsonProperty(key, value, ref precedingDelimiter, output);
         }
     }
 }
