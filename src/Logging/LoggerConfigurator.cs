@@ -68,14 +68,14 @@ namespace syntax.Logging {
         public ILogger InitLoggers(string sourceId) {
             // Each child of this section, such as "Any", "DebugLogger" or "ConsoleLogger", is
             // treated as one logger with its own LogLevel block.
-            var logger = Configuration.GetSection("Logging:Logger");
+            var loggerSection = Configuration.GetSection("Logging:Logger");
             IConfigurationSection currentSubsection = null;
-            if (logger == null) {
+            if (loggerSection == null) {
                 throw new Exception("LoggerConfigurator: Configurationsection \"Logging:Logger\" not found");
             }
 
             // Build common log level configuration for all known loggers first from Json configuration or environment variables
-            foreach (var loggerInstance in logger.GetChildren()) {
+            foreach (var loggerInstance in loggerSection.GetChildren()) {
                 // Switches are keyed first by logger name and then by level entry name, so
                 // "Logging:Logger:ConsoleLogger:LogLevel:Default" = "Warning" becomes the switch
                 // ["ConsoleLogger"]["Default"] with a minimum level of Warning.
@@ -121,7 +121,7 @@ namespace syntax.Logging {
             }
 
             // Write to the debug output window in Visual Studio (optimized for Development)
-            if (logger.GetChildren().Any(item => item.Key == "DebugLogger"))
+            if (loggerSection.GetChildren().Any(item => item.Key == "DebugLogger"))
             {
                 // The debug sub-logger reads the ["DebugLogger"]["Default"] switch, so a
                 // DebugLogger section without LogLevel:Default cannot be set up here.
@@ -135,7 +135,7 @@ namespace syntax.Logging {
             }
 
             // Write to the console output (recommended for docker container)
-            if (logger.GetChildren().Any(item => item.Key == "ConsoleLogger"))
+            if (loggerSection.GetChildren().Any(item => item.Key == "ConsoleLogger"))
             {
                 // Each console setting is looked up through the handler first. An empty result
                 // becomes null, so the lookup falls back to the section value and finally to an
@@ -155,11 +155,11 @@ namespace syntax.Logging {
                                                 ?? logConfiguration.GetValue("LogDataFormatEnvironmentDependent", string.Empty);
                 // Null means the format does not depend on the environment. Only a non-blank
                 // setting is converted.
-                bool? logOnlyInDevelopment = null;
+                bool? isFormatEnvironmentDependent = null;
                 if(!string.IsNullOrWhiteSpace(logDataFormatEnvironmentDependent)){
                     // Convert.ToBoolean accepts "true" or "false" in any letter case; any other
                     // text throws a FormatException.
-                    logOnlyInDevelopment = Convert.ToBoolean(logDataFormatEnvironmentDependent);
+                    isFormatEnvironmentDependent = Convert.ToBoolean(logDataFormatEnvironmentDependent);
                 }
                 // JSON output needs both settings. For example, format "json" with an empty target
                 // still uses the text template below.
@@ -168,7 +168,7 @@ namespace syntax.Logging {
 
                 // The environment is checked only when the flag is true. When it is false or
                 // missing, the JSON choice stands in every environment.
-                if((logOnlyInDevelopment != null) && (bool)logOnlyInDevelopment){
+                if((isFormatEnvironmentDependent != null) && (bool)isFormatEnvironmentDependent){
                     // Either the "environment" or the "aspnetcore.environment" setting equal to
                     // Development is enough to switch back to readable text.
                     if(ConfigurationHandler.GetEnvironmentOrConfigurationVariable<string>("environment", string.Empty).Equals("Development", StringComparison.OrdinalIgnoreCase) 
@@ -216,7 +216,7 @@ namespace syntax.Logging {
             }
 
             // Write to the event log
-            currentSubsection = logger.GetChildren().FirstOrDefault(item => item.Key == "EventLogger");
+            currentSubsection = loggerSection.GetChildren().FirstOrDefault(item => item.Key == "EventLogger");
             // FirstOrDefault gives null when no EventLogger section exists, and then no event-log
             // sink is added.
             if (currentSubsection != null)
@@ -262,7 +262,7 @@ namespace syntax.Logging {
             }
 
             // Write to the sql output
-            currentSubsection = logger.GetChildren().FirstOrDefault(item => item.Key == "DataAcquisitionLogger");
+            currentSubsection = loggerSection.GetChildren().FirstOrDefault(item => item.Key == "DataAcquisitionLogger");
             // The data-acquisition sink is added only when its section exists.
             if (currentSubsection != null)
             {
@@ -299,7 +299,7 @@ namespace syntax.Logging {
             }
 
             // Write to the sql output
-            currentSubsection = logger.GetChildren().FirstOrDefault(item => item.Key == "DataAcquisitionDetailLogger");
+            currentSubsection = loggerSection.GetChildren().FirstOrDefault(item => item.Key == "DataAcquisitionDetailLogger");
             // Configured the same way as the data-acquisition sink, with the
             // "dataAcquisitionDetail" defaults and its own switch.
             if (currentSubsection != null)
